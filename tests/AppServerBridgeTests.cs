@@ -219,15 +219,18 @@ namespace DataBridge.Tests
         }
 
         [Fact]
-        public void BuscarFechaServidorAndExecuteDoNotReconnect()
+        public void ExecuteAndBuscarFechaServidorDoNotReconnect()
         {
             Login();
             Apply("Dropped", "1;Ana");
             DropSession();
-            COMException e = Assert.Throws<COMException>(() => bridge.BuscarFechaServidor());
-            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
             object parameters = null;
             Assert.Throws<COMException>(() => appServer.AS_Execute("Dropped", "Ana", ref parameters, ref ownerData));
+            bridge.Set_Appserver("127.0.0.1", port.ToString());
+            Login();
+            DropSession();
+            COMException e = Assert.Throws<COMException>(() => bridge.BuscarFechaServidor());
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
         }
 
         [Fact]
