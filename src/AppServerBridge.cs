@@ -322,13 +322,17 @@ namespace DataBridge
 
         /// <summary>
         /// Stores the two values so InicializaServer can build the channel again after a failure;
-        /// each call replaces the channel.
+        /// each call aborts the previous channel and replaces it.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IDataService>(valueA, valueB).Channel;
         }
 
@@ -377,17 +381,17 @@ namespace DataBridge
             }
             catch (CommunicationException e)
             {
-                // On communication or timeout failures no exception is raised: this returns 0 with
-                // the error text in p_txtError and 0 in p_data_out.
+                // On communication or timeout failures no exception is raised: this returns 1, the
+                // failed login's result, with the error text in p_txtError and 0 in p_data_out.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception objException)
             {

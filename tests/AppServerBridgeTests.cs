@@ -240,7 +240,7 @@ namespace DataBridge.Tests
             host.Abort();
             object dataOut;
             string error;
-            Assert.Equal(0, Login("ana", out dataOut, out error));
+            Assert.Equal(1, Login("ana", out dataOut, out error));
             Assert.False(string.IsNullOrEmpty(error));
         }
     }
