@@ -308,7 +308,7 @@ namespace DataBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -318,22 +318,22 @@ namespace DataBridge
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA, g_valueB;
+        private string g_server, g_port;
 
         /// <summary>
-        /// Stores the two values so InicializaServer can build the channel again after a failure;
+        /// Stores the server and port so InicializaServer can build the channel again after a failure;
         /// each call aborts the previous channel and replaces it.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String server, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
 
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IDataService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IDataService>(server, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -13,7 +13,7 @@ namespace DataBridge
         /// <summary>
         /// Must be called before any other member so the bridge has a channel.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String server, String port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
