@@ -415,9 +415,9 @@ namespace DataBridge
             }
             try
             {
-                object[] pDatain;
-                int val = com.Generic(pData, out pDatain);
-                pDataOUT = pDatain;
+                object[] pDataout;
+                int val = com.Generic(pData, out pDataout);
+                pDataOUT = pDataout;
                 return val;
             }
             catch (FaultException objException)
@@ -573,9 +573,9 @@ namespace DataBridge
             try
             {
                 object[] pData = (object[])pDataIN;
-                object[] pDatain;
-                int val = com.EjecutarSQL(pData, out pDatain, out pStError);
-                pDataOUT = pDatain;
+                object[] pDataout;
+                int val = com.EjecutarSQL(pData, out pDataout, out pStError);
+                pDataOUT = pDataout;
                 return val;
             }
             catch (FaultException objException)
@@ -588,18 +588,18 @@ namespace DataBridge
                 // during the retry is not wrapped.
                 InicializaServer();
                 object[] pData = (object[])pDataIN;
-                object[] pDatain;
-                int val = com.EjecutarSQL(pData, out pDatain, out pStError);
-                pDataOUT = pDatain;
+                object[] pDataout;
+                int val = com.EjecutarSQL(pData, out pDataout, out pStError);
+                pDataOUT = pDataout;
                 return val;
             }
             catch (TimeoutException e)
             {
                 InicializaServer();
                 object[] pData = (object[])pDataIN;
-                object[] pDatain;
-                int val = com.EjecutarSQL(pData, out pDatain, out pStError);
-                pDataOUT = pDatain;
+                object[] pDataout;
+                int val = com.EjecutarSQL(pData, out pDataout, out pStError);
+                pDataOUT = pDataout;
                 return val;
             }
             catch (Exception objException)
@@ -612,9 +612,9 @@ namespace DataBridge
             try
             {
                 object[] pData = (object[])pDataIn;
-                object[] pDatain;
-                int val = com.procesar(pData, out pDatain, out pStError);
-                pDataOut = pDatain;
+                object[] pDataout;
+                int val = com.procesar(pData, out pDataout, out pStError);
+                pDataOut = pDataout;
                 return val;
             }
             catch (FaultException objException)
@@ -639,9 +639,9 @@ namespace DataBridge
             try
             {
                 object[] pData = (object[])pDataIn;
-                object[] pDatain;
-                int val = com.progreso(pData, out pDatain, out pStError);
-                pDataOut = pDatain;
+                object[] pDataout;
+                int val = com.progreso(pData, out pDataout, out pStError);
+                pDataOut = pDataout;
                 return val;
             }
             catch (FaultException objException)
