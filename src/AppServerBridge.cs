@@ -522,8 +522,7 @@ namespace DataBridge
             try
             {
                 object[] pDatain = (object[])pDataIN;
-                int val = com.GenerarRMT(pDatain);
-                return val;
+                return com.GenerarRMT(pDatain);
             }
             catch (FaultException objException)
             {
